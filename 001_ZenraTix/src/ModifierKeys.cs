@@ -1,0 +1,18 @@
+using System;
+using System.Windows.Interop;
+
+namespace ZenraTix
+{
+    /// <summary>
+    /// Bit values that can be OR-ed, e.g. Control | Shift is 0x0006.
+    /// </summary>
+    [Flags]
+    public enum ModifierKeys : uint
+    {
+        None = 0x0000,
+        Alt = 0x0001,
+        Control = 0x0002,
+        Shift = 0x0004,
+        Win = 0x0008
+    };
+}
