@@ -1,10 +1,7 @@
 using CBase.Common;
-using Config;
 using Microsoft.Win32;
 using MSIECO;
 using MSIWMIACPI2;
-using NamedPipeClientLib;
-using SetNotifyEvent;
 using System;
 using System.Globalization;
 using System.IO;
@@ -16,7 +13,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media.Animation;
 using System.Windows.Shapes;
-using WindowsHookSample;
 
 namespace ZenraTix
 {

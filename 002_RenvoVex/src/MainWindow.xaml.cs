@@ -1,3 +1,4 @@
+using CBase.Common;
 using System.Diagnostics;
 using System;
 using System.IO;
