@@ -389,8 +389,36 @@ namespace ZenraTix
             }
         }
 
+        /// <summary>
+        /// Returns the page from the finished refresh to its ready view, showing the new rating.
+        /// The rating headline set by the finish step is kept.
+        /// </summary>
         private void Ux_bd_refresh_btn_finish_Click(object sender, RoutedEventArgs e)
         {
+            ux_bd_battery_refresh.Visibility = Visibility.Hidden;
+            ux_bd_refresh_image_discharge_step1.Visibility = Visibility.Hidden;
+            ux_bd_refresh_image_charge_step2.Visibility = Visibility.Hidden;
+            ux_bd_refresh_image_discharge_step3.Visibility = Visibility.Hidden;
+            ux_bd_refresh_image_charge_step4.Visibility = Visibility.Hidden;
+            ux_bd_refresh_image_complete_step5.Visibility = Visibility.Hidden;
+            ux_bd_refresh_line1.Visibility = Visibility.Hidden;
+            ux_bd_refresh_line2.Visibility = Visibility.Hidden;
+            ux_bd_refresh_line3.Visibility = Visibility.Hidden;
+            ux_bd_refresh_line4.Visibility = Visibility.Hidden;
+            ux_bd_txt_battery_percentage.Visibility = Visibility.Hidden;
+            ux_bd_image_showChargingStatus_discharge.Visibility = Visibility.Hidden;
+            ux_bd_image_showChargingStatus_charge.Visibility = Visibility.Hidden;
+
+            ux_bd_txt_simple_diagnostic.Visibility = Visibility.Visible;
+            ux_bd_txt_battery_status.Visibility = Visibility.Visible;
+            ux_bd_ready_to_refresh.Visibility = Visibility.Visible;
+            ux_bd_btn_close_utility.Visibility = Visibility.Visible;
+            ux_bd_btn_start_refresh.Visibility = Visibility.Visible;
+            ux_bd_image_battery_green.Width = 131;
+
+            // The next run starts with the stop button again.
+            ux_bd_refresh_btn_stop.Visibility = Visibility.Visible;
+            ux_bd_refresh_btn_finish.Visibility = Visibility.Hidden;
         }
 
         private void ux_bd_btn_stop_refresh_cancel_Click(object sender, RoutedEventArgs e)

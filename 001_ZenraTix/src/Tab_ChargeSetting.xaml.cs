@@ -408,6 +408,7 @@ namespace ZenraTix
                 if (isApplyPowerPlan)
                 {
                     ApplyUserChangingSetting();
+                    CSSyncChargeSettingToEC();
                 }
                 else if(!isApplyPowerPlan)
                 {
@@ -423,7 +424,7 @@ namespace ZenraTix
 
             Properties.Settings.Default.Tab_CS_MC_StartLevel = uxStartLevel.LevalValue;
             Properties.Settings.Default.Tab_CS_MC_StopLevel = uxStopLevel.LevalValue;
-            // Saves only to user settings; writing to the EC is done separately by
+            // Saves only to user settings; the IsApplyPowerPlan setter then writes the EC through
             // CSSyncChargeSettingToEC.
             Properties.Settings.Default.Save();
         }
