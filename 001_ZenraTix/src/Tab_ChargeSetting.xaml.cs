@@ -35,8 +35,8 @@ namespace ZenraTix
             uxStopLevel.uxDownBtn.Click += UxUPBtn_Click1;
             uxStartLevel.uxUPBtn.Click += UxUPBtn_Click2;
             uxStartLevel.uxDownBtn.Click += UxUPBtn_Click2;
-            uxStartLevel.MaxValue = uxStopLevel.LevalValue - 10; //開始充電最高只能到-10
             LoadingUserSavedSetting();
+            uxStartLevel.MaxValue = uxStopLevel.LevalValue - 10; //開始充電最高只能到-10
         }
         #endregion
         private void CSSyncChargeSettingToEC()
