@@ -395,7 +395,18 @@ namespace ZenraTix
         /// </summary>
         private void Ux_bd_refresh_btn_finish_Click(object sender, RoutedEventArgs e)
         {
-            ux_bd_battery_refresh.Visibility = Visibility.Hidden;
+            ShowReadyToRefreshView();
+            // The next run starts with the stop button again.
+            ux_bd_refresh_btn_stop.Visibility = Visibility.Visible;
+            ux_bd_refresh_btn_finish.Visibility = Visibility.Hidden;
+        }
+
+        /// <summary>
+        /// Hides the refresh panel with its steps and shows the rating and ready view with the
+        /// close and start buttons. The headline is left to the caller.
+        /// </summary>
+        private void ShowReadyToRefreshView()
+        {
             ux_bd_refresh_image_discharge_step1.Visibility = Visibility.Hidden;
             ux_bd_refresh_image_charge_step2.Visibility = Visibility.Hidden;
             ux_bd_refresh_image_discharge_step3.Visibility = Visibility.Hidden;
@@ -405,20 +416,17 @@ namespace ZenraTix
             ux_bd_refresh_line2.Visibility = Visibility.Hidden;
             ux_bd_refresh_line3.Visibility = Visibility.Hidden;
             ux_bd_refresh_line4.Visibility = Visibility.Hidden;
-            ux_bd_txt_battery_percentage.Visibility = Visibility.Hidden;
-            ux_bd_image_showChargingStatus_discharge.Visibility = Visibility.Hidden;
-            ux_bd_image_showChargingStatus_charge.Visibility = Visibility.Hidden;
-
             ux_bd_txt_simple_diagnostic.Visibility = Visibility.Visible;
             ux_bd_txt_battery_status.Visibility = Visibility.Visible;
             ux_bd_ready_to_refresh.Visibility = Visibility.Visible;
             ux_bd_btn_close_utility.Visibility = Visibility.Visible;
             ux_bd_btn_start_refresh.Visibility = Visibility.Visible;
+            ux_bd_txt_battery_percentage.Visibility = Visibility.Hidden;
             ux_bd_image_battery_green.Width = 131;
+            ux_bd_image_showChargingStatus_discharge.Visibility = Visibility.Hidden;
+            ux_bd_image_showChargingStatus_charge.Visibility = Visibility.Hidden;
 
-            // The next run starts with the stop button again.
-            ux_bd_refresh_btn_stop.Visibility = Visibility.Visible;
-            ux_bd_refresh_btn_finish.Visibility = Visibility.Hidden;
+            ux_bd_battery_refresh.Visibility = Visibility.Hidden;
         }
 
         private void ux_bd_btn_stop_refresh_cancel_Click(object sender, RoutedEventArgs e)
@@ -1748,15 +1756,6 @@ namespace ZenraTix
                 ux_bd_txt_show_battery_refresh_status.Text = "前回リフレッシュ日: " + ZenraTix.Properties.Settings.Default.Tab_BD_Last_Refresh_Date.ToString("yyyyMMdd hh:mm:ss", new System.Globalization.CultureInfo("en-US"));
             }
             startAnimation = false;
-            ux_bd_refresh_image_discharge_step1.Visibility = Visibility.Hidden;
-            ux_bd_refresh_image_charge_step2.Visibility = Visibility.Hidden;
-            ux_bd_refresh_image_discharge_step3.Visibility = Visibility.Hidden;
-            ux_bd_refresh_image_charge_step4.Visibility = Visibility.Hidden;
-            ux_bd_refresh_image_complete_step5.Visibility = Visibility.Hidden;
-            ux_bd_refresh_line1.Visibility = Visibility.Hidden;
-            ux_bd_refresh_line2.Visibility = Visibility.Hidden;
-            ux_bd_refresh_line3.Visibility = Visibility.Hidden;
-            ux_bd_refresh_line4.Visibility = Visibility.Hidden;
             // iBatteryRefresh has already been reset to 1 at this point, so only the step 1
             // storyboard is stopped here.
             RunAnimation(iBatteryRefresh, false);
@@ -1797,19 +1796,9 @@ namespace ZenraTix
                     break;
             }
 
-            ux_bd_txt_simple_diagnostic.Visibility = Visibility.Visible;
-            ux_bd_txt_battery_status.Visibility = Visibility.Visible;
+            ShowReadyToRefreshView();
             ux_bd_txt_simple_dignostic_headline.Text = "バッテリーICによる";
             ux_bd_txt_simple_dignostic_result.Text = "簡易判定結果";
-            ux_bd_ready_to_refresh.Visibility = Visibility.Visible;
-            ux_bd_btn_close_utility.Visibility = Visibility.Visible;
-            ux_bd_btn_start_refresh.Visibility = Visibility.Visible;
-            ux_bd_txt_battery_percentage.Visibility = Visibility.Hidden;
-            ux_bd_image_battery_green.Width = 131;
-            ux_bd_image_showChargingStatus_discharge.Visibility = Visibility.Hidden;
-            ux_bd_image_showChargingStatus_charge.Visibility = Visibility.Hidden;
-
-            ux_bd_battery_refresh.Visibility = Visibility.Hidden;
 
             int start_level = ZenraTix.Properties.Settings.Default.Tab_CS_MC_StartLevel;
             int stop_level = ZenraTix.Properties.Settings.Default.Tab_CS_MC_StopLevel;
