@@ -16,7 +16,6 @@ namespace MemoryIO
         /// selected address's low byte picks the EC byte.
         /// </summary>
         public string EC_Ram_Address = "00";
-        private int selectedHigh = 0;
         private int selectedLow = 0;
 
         public string Read(string hexAddress)
@@ -30,21 +29,18 @@ namespace MemoryIO
         }
 
         /// <summary>
-        /// EC_HIGH and EC_LOW select the address, EC_DATA writes the selected byte.
+        /// EC_LOW selects the address within the window that EC_HIGH names, EC_DATA writes the
+        /// selected byte.
         /// </summary>
         public void SetEC(string port, string hexValue)
         {
-            if (port == EC_HIGH)
-            {
-                selectedHigh = ParseHex(hexValue);
-            }
-            else if (port == EC_LOW)
+            if (port == EC_LOW)
             {
                 selectedLow = ParseHex(hexValue);
             }
             else if (port == EC_DATA)
             {
-                SimulatedEC.Write((selectedHigh << 8) | selectedLow, (byte)ParseHex(hexValue));
+                SimulatedEC.Write(selectedLow, (byte)ParseHex(hexValue));
             }
         }
 
@@ -53,7 +49,7 @@ namespace MemoryIO
         /// </summary>
         public string GetEC(string port, string unused)
         {
-            return SimulatedEC.Read((selectedHigh << 8) | selectedLow).ToString("X2");
+            return SimulatedEC.Read(selectedLow).ToString("X2");
         }
 
         public int RunSMBusCommandAndGetDate(string hexCommand)
