@@ -1370,7 +1370,7 @@ namespace ZenraTix
                                     DetectBatteryHealthByRuleAndLog();
                                     ux_bd_refresh_btn_stop.Visibility = Visibility.Hidden;
                                     ux_bd_refresh_btn_finish.Visibility = Visibility.Visible;
-                                    ux_bd_txt_simple_dignostic_headline.Text = "パッテリーリフレッシュ";
+                                    ux_bd_txt_simple_dignostic_headline.Text = "バッテリーリフレッシュ";
                                     ux_bd_txt_simple_dignostic_result.Text = "判定結果";
                                     RunAnimation(5, false);
                                     // The state machine is reset so that the reused timer starts
@@ -1738,9 +1738,11 @@ namespace ZenraTix
         private void StopBatteryRefreshProcess()
         {
             WorkTimer_Battery_Refresh.Change(-1, -1);
+            WorkTimer_CheckConditions.Change(-1, -1);
 
             DischargeBattery(false);
             iBatteryRefresh = 1;
+            bMeetOneHundred = false;
             hour = 0;
             min = 0;
             sec = 0;
