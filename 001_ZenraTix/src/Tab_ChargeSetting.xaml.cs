@@ -185,8 +185,8 @@ namespace ZenraTix
                 }
             }
 
-            // This is a separate check, not an else; if both boxes were checked the manual values
-            // would be written last and win.
+            // This is a separate check, not an else; the two choices are one radio group, so only
+            // one of the two blocks writes.
             if (uxTabCS_ManualCharge.IsChecked == true)
             {
                 intEC_StartLevel = uxStartLevel.LevalValue;

@@ -41,7 +41,7 @@ namespace ZenraTix.Tab_SubUserControl
         {
             get
             {
-                if (string.IsNullOrWhiteSpace(uxValueTextBox.Text))
+                if (string.IsNullOrWhiteSpace(uxValueTextBox.Text.Replace("%", "")))
                 {
                     return levalValue;
                 }
@@ -77,7 +77,7 @@ namespace ZenraTix.Tab_SubUserControl
         /// </summary>
         private void UxValueTextBox_LostFocus(object sender, RoutedEventArgs e)
         {
-            if (string.IsNullOrWhiteSpace(uxValueTextBox.Text))
+            if (string.IsNullOrWhiteSpace(uxValueTextBox.Text.Replace("%", "")))
             {
                 uxValueTextBox.Text = levalValue.ToString("00") + "%";
             }
