@@ -138,7 +138,7 @@ namespace RenvoVex
                     }
                     else if (IntPtr.Size == 8)
                     {
-                        strPath = "C:\\Program Files(x86)\\MIVOLIX DIRECT\\Battery Diagnostic\\MSIECO";
+                        strPath = "C:\\Program Files (x86)\\MIVOLIX DIRECT\\Battery Diagnostic\\MSIECO";
                     }
 
 
