@@ -193,8 +193,10 @@ namespace ZenraTix{
         /// </summary>
         private void UxStopTime_LostFocus(object sender, RoutedEventArgs e)
         {   //判斷是否為同一天
-            // Convert.ToDateTime throws on date text it cannot parse, and this handler has no
-            // catch around it.
+            try
+            {
+            // Convert.ToDateTime throws on date text it cannot parse, such as a blank date picker;
+            // the catch below reports it with the date-error message.
             DateTime stopDate = Convert.ToDateTime(uxStopDate.Text);
             DateTime startDate = Convert.ToDateTime(uxStartDate.Text);
             if (stopDate == startDate)
@@ -226,6 +228,11 @@ namespace ZenraTix{
                     }
                 }
             }
+            }
+            catch
+            {
+                MessageBox.Show("設定日に誤りがあります。設定日を再確認してください。");
+            }
         }
         /// <summary>
         /// This is the same check as UxStopTime_LostFocus, applied to the second profile's
@@ -233,6 +240,8 @@ namespace ZenraTix{
         /// </summary>
         private void UxStopTime1_LostFocus(object sender, RoutedEventArgs e)
         {   //判斷是否為同一天
+            try
+            {
             DateTime stopDate = Convert.ToDateTime(uxStopDate1.Text);
             DateTime startDate = Convert.ToDateTime(uxStartDate1.Text);
             if (stopDate == startDate)
@@ -257,12 +266,19 @@ namespace ZenraTix{
                     }
                 }
             }
+            }
+            catch
+            {
+                MessageBox.Show("設定日に誤りがあります。設定日を再確認してください。");
+            }
         }
         /// <summary>
         /// This is the same check as UxStopTime_LostFocus, applied to the third profile's controls.
         /// </summary>
         private void UxStopTime2_LostFocus(object sender, RoutedEventArgs e)
         {   //判斷是否為同一天
+            try
+            {
             DateTime stopDate = Convert.ToDateTime(uxStopDate2.Text);
             DateTime startDate = Convert.ToDateTime(uxStartDate2.Text);
             if (stopDate == startDate)
@@ -287,6 +303,11 @@ namespace ZenraTix{
                     }
                 }
             }
+            }
+            catch
+            {
+                MessageBox.Show("設定日に誤りがあります。設定日を再確認してください。");
+            }
         }
         /// <summary>
         /// This is the same check as UxStopTime_LostFocus, applied to the fourth profile's
@@ -294,6 +315,8 @@ namespace ZenraTix{
         /// </summary>
         private void UxStopTime3_LostFocus(object sender, RoutedEventArgs e)
         {   //判斷是否為同一天
+            try
+            {
             DateTime stopDate = Convert.ToDateTime(uxStopDate3.Text);
             DateTime startDate = Convert.ToDateTime(uxStartDate3.Text);
             if (stopDate == startDate)
@@ -318,12 +341,19 @@ namespace ZenraTix{
                     }
                 }
             }
+            }
+            catch
+            {
+                MessageBox.Show("設定日に誤りがあります。設定日を再確認してください。");
+            }
         }
         /// <summary>
         /// This is the same check as UxStopTime_LostFocus, applied to the fifth profile's controls.
         /// </summary>
         private void UxStopTime4_LostFocus(object sender, RoutedEventArgs e)
         {   //判斷是否為同一天
+            try
+            {
             DateTime stopDate = Convert.ToDateTime(uxStopDate4.Text);
             DateTime startDate = Convert.ToDateTime(uxStartDate4.Text);
             if (stopDate == startDate)
@@ -348,13 +378,21 @@ namespace ZenraTix{
                     }
                 }
             }
+            }
+            catch
+            {
+                MessageBox.Show("設定日に誤りがあります。設定日を再確認してください。");
+            }
         }
         /// <summary>
         /// If the stop date is earlier than the start date, the field that lost focus is set to the
-        /// other field's date, which leaves a one-day range. Parsing errors are not caught here.
+        /// other field's date, which leaves a one-day range. Unparsable text is reported with the
+        /// same message instead of throwing.
         /// </summary>
         private void uxStopDate4_LostFocus(object sender, RoutedEventArgs e)
         {
+            try
+            {
             DateTime a = Convert.ToDateTime(uxStopDate4.Text);
             DateTime b = Convert.ToDateTime(uxStartDate4.Text);
             if (a < b)
@@ -371,12 +409,19 @@ namespace ZenraTix{
                     uxStartDate4.Text = a.ToString();
                 }
             }
+            }
+            catch
+            {
+                MessageBox.Show("設定日に誤りがあります。設定日を再確認してください。");
+            }
         }
         /// <summary>
         /// This is the same date-order check, applied to the fourth profile.
         /// </summary>
         private void uxStopDate3_LostFocus(object sender, RoutedEventArgs e)
         {
+            try
+            {
             DateTime a = Convert.ToDateTime(uxStopDate3.Text);
             DateTime b = Convert.ToDateTime(uxStartDate3.Text);
             if (a < b)
@@ -391,12 +436,19 @@ namespace ZenraTix{
                     uxStartDate3.Text = a.ToString();
                 }
             }
+            }
+            catch
+            {
+                MessageBox.Show("設定日に誤りがあります。設定日を再確認してください。");
+            }
         }
         /// <summary>
         /// This is the same date-order check, applied to the third profile.
         /// </summary>
         private void uxStopDate2_LostFocus(object sender, RoutedEventArgs e)
         {
+            try
+            {
             DateTime a = Convert.ToDateTime(uxStopDate2.Text);
             DateTime b = Convert.ToDateTime(uxStartDate2.Text);
             if (a < b)
@@ -411,12 +463,19 @@ namespace ZenraTix{
                     uxStartDate2.Text = a.ToString();
                 }
             }
+            }
+            catch
+            {
+                MessageBox.Show("設定日に誤りがあります。設定日を再確認してください。");
+            }
         }
         /// <summary>
         /// This is the same date-order check, applied to the second profile.
         /// </summary>
         private void uxStopDate1_LostFocus(object sender, RoutedEventArgs e)
         {
+            try
+            {
             DateTime a = Convert.ToDateTime(uxStopDate1.Text);
             DateTime b = Convert.ToDateTime(uxStartDate1.Text);
             if (a < b)
@@ -431,10 +490,15 @@ namespace ZenraTix{
                     uxStartDate1.Text = a.ToString();
                 }
             }
+            }
+            catch
+            {
+                MessageBox.Show("設定日に誤りがあります。設定日を再確認してください。");
+            }
         }
 
         /// <summary>
-        /// This is the first profile's date-order check. Unlike the other four, unparsable text is
+        /// This is the first profile's date-order check. Like the other four, unparsable text is
         /// caught here and reported with the same message instead of throwing.
         /// </summary>
         private void uxStopDate_LostFocus(object sender, RoutedEventArgs e)
