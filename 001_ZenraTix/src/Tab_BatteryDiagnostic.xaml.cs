@@ -1160,7 +1160,7 @@ namespace ZenraTix
                                         {
                                             Thread.Sleep(50);
 
-                                            m_MemIO_t.Write("F9", Convert.ToString(tmpint));
+                                            m_MemIO_t.Write("F9", tmpint.ToString("X"));
 
                                             Thread.Sleep(50);
 
@@ -1523,7 +1523,7 @@ namespace ZenraTix
                                         {
                                             Thread.Sleep(50);
 
-                                            m_MemIO_t.Write("F9", Convert.ToString(Query_tmpint));
+                                            m_MemIO_t.Write("F9", Query_tmpint.ToString("X"));
                                             Thread.Sleep(50);
                                             m_MemIO_t.Write("F0", setstarthex);
                                             Thread.Sleep(50);
@@ -1615,7 +1615,7 @@ namespace ZenraTix
                                         {
                                             Thread.Sleep(50);
 
-                                            m_MemIO_t.Write("F9", Convert.ToString(Query_tmpint));
+                                            m_MemIO_t.Write("F9", Query_tmpint.ToString("X"));
                                             Thread.Sleep(50);
                                             m_MemIO_t.Write("F0", setstarthex);
                                             Thread.Sleep(50);
@@ -1938,7 +1938,7 @@ namespace ZenraTix
                 {
                     Thread.Sleep(50);
 
-                    m_MemIO_t.Write("F9", Convert.ToString(tmpint));
+                    m_MemIO_t.Write("F9", tmpint.ToString("X"));
                     Thread.Sleep(50);
                     m_MemIO_t.Write("F0", setstarthex);
                     Thread.Sleep(50);
@@ -2025,7 +2025,7 @@ namespace ZenraTix
                 else
                 {
                     Thread.Sleep(50);
-                    m_MemIO_t.Write("F9", Convert.ToString(tmpint));
+                    m_MemIO_t.Write("F9", tmpint.ToString("X"));
                     Thread.Sleep(50);
                     m_MemIO_t.Write("F0", setstarthex);
                     Thread.Sleep(50);
@@ -2165,8 +2165,8 @@ namespace ZenraTix
                 m_MemIO_t.SetEC(m_MemIO_t.EC_HIGH, m_MemIO_t.EC_Ram_Address);
                 m_MemIO_t.SetEC(m_MemIO_t.EC_LOW, "CF");
                 tmpString = m_MemIO_t.GetEC(m_MemIO_t.EC_DATA, " ");
-                // On the memory-I/O path the byte is read as hex, but it is written back below
-                // with uint.ToString(), which is decimal. For example, 0x41 is written as "65".
+                // On the memory-I/O path the byte is read as hex, and it is written back below as
+                // hex text too. For example, 0x41 is written as "41".
                 tmpUint = uint.Parse(tmpString, System.Globalization.NumberStyles.HexNumber);
             }
 
@@ -2202,7 +2202,7 @@ namespace ZenraTix
             {
                 m_MemIO_t.SetEC(m_MemIO_t.EC_HIGH, m_MemIO_t.EC_Ram_Address);
                 m_MemIO_t.SetEC(m_MemIO_t.EC_LOW, "CF");
-                m_MemIO_t.SetEC(m_MemIO_t.EC_DATA, tmpUint.ToString());
+                m_MemIO_t.SetEC(m_MemIO_t.EC_DATA, tmpUint.ToString("X"));
             }
         }
 

@@ -173,9 +173,8 @@ namespace ZenraTix
                     else
                     {
                         Thread.Sleep(50);
-                        // The memory path receives F9 as decimal text while F0 and F1 receive hex
-                        // text.
-                        m_MemIO.Write("F9", Convert.ToString(intRbRegisterValue));
+                        // The memory path receives F9, F0 and F1 as hex text, as it reads them.
+                        m_MemIO.Write("F9", intRbRegisterValue.ToString("X"));
                         Thread.Sleep(50);
                         m_MemIO.Write("F0", value1);
                         Thread.Sleep(50);
@@ -259,7 +258,7 @@ namespace ZenraTix
                     else
                     {
                         Thread.Sleep(50);
-                        m_MemIO.Write("F9", Convert.ToString(intRbRegisterValue));
+                        m_MemIO.Write("F9", intRbRegisterValue.ToString("X"));
                         Thread.Sleep(50);
                         m_MemIO.Write("F0", value1);
                         Thread.Sleep(50);
