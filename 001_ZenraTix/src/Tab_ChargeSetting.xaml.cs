@@ -51,8 +51,8 @@ namespace ZenraTix
 
 
 
-            // This loop always runs once: both branches break, so a failed or empty read leaves
-            // intRbRegisterValue at 0 and the writes below start from that.
+            // This loop always runs once. A failed or empty read returns before any write, so the
+            // other F9 bits are never overwritten with 0 and the EC keeps its mode and levels.
             while (true)
             {
                 if (bSupportWMI20)
@@ -91,7 +91,7 @@ namespace ZenraTix
                 }
                 else
                 {
-                    break;
+                    return;
                 }
             }
 
@@ -285,11 +285,11 @@ namespace ZenraTix
             myargs.RoutedEvent = ChangeValueEvent;
             RaiseEvent(myargs);
             // Changing the stop level pins the start level exactly 10 below it, e.g. stop 80 gives
-            // start 70, and caps the start at that value.
-            uxStartLevel.LevalValue = uxStopLevel.LevalValue - 10;
-            // From here on, typing in the start box no longer raises ChangeValueEvent; it is not
-            // reattached in this class.
+            // start 70, and caps the start at that value. The start box's change notification is
+            // detached only while it is set, since the change was raised just above.
             uxStartLevel.uxValueTextBox.TextChanged -= uxValueTextBox_TextChanged;
+            uxStartLevel.LevalValue = uxStopLevel.LevalValue - 10;
+            uxStartLevel.uxValueTextBox.TextChanged += uxValueTextBox_TextChanged;
             uxStartLevel.MaxValue = uxStopLevel.LevalValue - 10;
 
         }
@@ -358,12 +358,14 @@ namespace ZenraTix
                 uxTabCS_AutoCharge.IsChecked = true;
                 uxStopLevel.IsEnabled = false;
                 uxStartLevel.IsEnabled = false;
-                uxStartLevel.LevalValue = 70;
-                // Both boxes stop raising change notifications after the reset, so later typing is
-                // not reported.
+                // Each box's change notification is detached only while it is reset, since the
+                // change was raised above; later typing is reported again.
                 uxStartLevel.uxValueTextBox.TextChanged -= uxValueTextBox_TextChanged;
-                uxStopLevel.LevalValue = 80;
+                uxStartLevel.LevalValue = 70;
+                uxStartLevel.uxValueTextBox.TextChanged += uxValueTextBox_TextChanged;
                 uxStopLevel.uxValueTextBox.TextChanged -= uxValueTextBox_TextChanged;
+                uxStopLevel.LevalValue = 80;
+                uxStopLevel.uxValueTextBox.TextChanged += uxValueTextBox_TextChanged;
                 uxStartLevel.MaxValue = uxStopLevel.LevalValue - 10;
             }
         }
