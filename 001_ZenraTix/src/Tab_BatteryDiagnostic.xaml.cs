@@ -577,11 +577,10 @@ namespace ZenraTix
             double bJ_FC = 100;
             try
             {
-                // Both operands are int, so this is integer division and the result is truncated
-                // before it reaches the double. For example, 4230 × 100 / 5000 = 84, not 84.6. A
-                // design capacity of 0 throws DivideByZeroException. The matrix is then skipped,
-                // and BJ_CapacityAndCycleCount keeps its value from the previous run.
-                bJ_FC = (LiveCapacity * 100) / DesignCapacity;
+                // The percentage keeps its fraction, e.g. 4230 × 100 / 5000 = 84.6. A failed
+                // capacity read (-1) or a design capacity of 0 gives -1, which the matrix grades
+                // as an unreadable battery.
+                bJ_FC = (LiveCapacity == -1 || DesignCapacity <= 0) ? -1 : (LiveCapacity * 100.0) / DesignCapacity;
                 BJ_CapacityAndCycleCount = CheckBatteryThresholdMatrix(CycleCount, bJ_FC, battery_status_int, judge_year);
             }
             catch (Exception exception)
@@ -745,8 +744,8 @@ namespace ZenraTix
             int bat_year_int = 0;
 
             #region 電池使用状態判定
-            // A reading of -1 from any of these three SMBus values bypasses the grading entirely
-            // and goes to the fallback branch below.
+            // A -1 in any of these three (a failed SMBus read, or a capacity percentage that could
+            // not be worked out) bypasses the grading entirely and goes to the fallback below.
             if (cycleCount != -1 && bJ_FC != -1 && batteryStatus_int != -1)
             {
                 #region 状態检测
@@ -1390,7 +1389,8 @@ namespace ZenraTix
                                     int Query_tmpint = 0;
                                     byte[] Query_tmpByte = new byte[1];
                                     // This loop always exits on its first pass, since both paths
-                                    // break. It acts as a single read of the F9 byte.
+                                    // break. It acts as a single read of the F9 byte; a failed
+                                    // read leaves 0, as on stop, and the restore below still runs.
                                     while (true)
                                     {
                                         if (bSupportWMI20)
@@ -1430,7 +1430,7 @@ namespace ZenraTix
                                         }
 
                                         //checked 0 and empty
-                                        if (!(Query_tmpString == "" || Query_tmpString == " "))
+                                        if (!string.IsNullOrWhiteSpace(Query_tmpString))
                                         {
                                             Query_tmpByte[0] = Byte.Parse(Query_tmpString, System.Globalization.NumberStyles.HexNumber);
                                             Query_tmpint = Query_tmpByte[0];
@@ -1741,6 +1741,8 @@ namespace ZenraTix
             WorkTimer_CheckConditions.Change(-1, -1);
 
             DischargeBattery(false);
+            // The running step's storyboard is stopped before the step goes back to 1.
+            RunAnimation(iBatteryRefresh, false);
             iBatteryRefresh = 1;
             bMeetOneHundred = false;
             hour = 0;
@@ -1748,19 +1750,16 @@ namespace ZenraTix
             sec = 0;
             passtime = string.Empty;
             // With the "never refreshed" marker date, the status shows "未実施". Otherwise it shows
-            // the last date, formatted with hh, which is the 12-hour clock.
+            // the last date, on the 24-hour clock.
             if (ZenraTix.Properties.Settings.Default.Tab_BD_Last_Refresh_Date.ToString("yyyyMMdd", new System.Globalization.CultureInfo("en-US")) == "19771212")
             {
                 ux_bd_txt_show_battery_refresh_status.Text = "未実施";
             }
             else
             {
-                ux_bd_txt_show_battery_refresh_status.Text = "前回リフレッシュ日: " + ZenraTix.Properties.Settings.Default.Tab_BD_Last_Refresh_Date.ToString("yyyyMMdd hh:mm:ss", new System.Globalization.CultureInfo("en-US"));
+                ux_bd_txt_show_battery_refresh_status.Text = "前回リフレッシュ日: " + ZenraTix.Properties.Settings.Default.Tab_BD_Last_Refresh_Date.ToString("yyyyMMdd HH:mm:ss", new System.Globalization.CultureInfo("en-US"));
             }
             startAnimation = false;
-            // iBatteryRefresh has already been reset to 1 at this point, so only the step 1
-            // storyboard is stopped here.
-            RunAnimation(iBatteryRefresh, false);
 
 
             switch (m_currentPowerSceme)
@@ -2342,7 +2341,7 @@ namespace ZenraTix
                     ux_bd_txt_show_battery_refresh_status.Text = ZenraTix.Properties.Settings.Default.Tab_BD_Last_Refresh_Status;
                     if (ux_bd_txt_show_battery_refresh_status.Text == "完了")
                     {
-                        ux_bd_txt_show_battery_refresh_status.Text = "前回リフレッシュ日: " + ZenraTix.Properties.Settings.Default.Tab_BD_Last_Refresh_Date.ToString("yyyyMMdd hh:mm:ss", new System.Globalization.CultureInfo("en-US"));
+                        ux_bd_txt_show_battery_refresh_status.Text = "前回リフレッシュ日: " + ZenraTix.Properties.Settings.Default.Tab_BD_Last_Refresh_Date.ToString("yyyyMMdd HH:mm:ss", new System.Globalization.CultureInfo("en-US"));
                         LogToFile.WriteLine($"{ux_bd_txt_show_battery_refresh_status.Text}");
                     }
                     b_Battery_exit = true;
