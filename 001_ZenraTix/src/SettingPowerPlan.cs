@@ -206,9 +206,8 @@ namespace ZenraTix
             {
                 MaxWeek = maxWeek + 160000;
             }
-            // The height was computed against the old maximum, so after a rescale this bar is
-            // drawn over the scale until the next full redraw.
-            item.Height = height;
+            // The bar is drawn against the maximum as it stands after any rescale above.
+            item.Height = (week[currentWeek] / maxWeek) * 185.0;
 
         }
         private static void setMonthVaule(double Value)
@@ -220,7 +219,7 @@ namespace ZenraTix
             {
                 MaxMonth = maxMonth + 160000;
             }
-            item.Height = height;
+            item.Height = (month[currentMonth] / maxMonth) * 185.0;
         }
         private static void setDailyVaue(double Value)
         {
@@ -231,7 +230,7 @@ namespace ZenraTix
             {
                 MaxDaily = maxDaily + 30000;
             }
-            item.Height = height;
+            item.Height = (hours[currentHour] / maxDaily) * 185.0;
         }
         /// <summary>
         /// 時間ごとの電力値をリセットする
@@ -300,7 +299,8 @@ namespace ZenraTix
             System.Globalization.DateTimeFormatInfo dfi = System.Globalization.DateTimeFormatInfo.CurrentInfo;
             System.Globalization.Calendar cal = dfi.Calendar;
             // Week membership follows the current culture's week rule and first day, so which
-            // dates count as "this week" depends on regional settings.
+            // dates count as "this week" depends on regional settings. Like the week title, the
+            // week stays inside the loaded date's year, so other years' same week is left out.
             int weekIndex = cal.GetWeekOfYear(latestHireDate, dfi.CalendarWeekRule, dfi.FirstDayOfWeek);
 
             currentHour = DateTime.Now.Hour;//TimerEvent内で消費電力を保存する時間のインデックス
@@ -373,7 +373,7 @@ namespace ZenraTix
 
             var weeklyPlan =
                 from target in root.Descendants("Information")
-                where weekIndex == cal.GetWeekOfYear(DateTime.Parse(target.Attribute("Date").Value), dfi.CalendarWeekRule, dfi.FirstDayOfWeek)
+                where weekIndex == cal.GetWeekOfYear(DateTime.Parse(target.Attribute("Date").Value), dfi.CalendarWeekRule, dfi.FirstDayOfWeek) && latestHireDate.Year == DateTime.Parse(target.Attribute("Date").Value).Year
                 orderby target.Attribute("Date").Value
                 select target;
             foreach (var item in weeklyPlan)
